@@ -143,9 +143,8 @@ namespace HelloWorldLibrary
 
         public byte[] ConvertToPdfBytes(string wordFilePath)
         {
-            // The ".pdf" suffix makes a second path; the empty file created by GetTempFileName
-            // itself stays on disk.
-            var tempFile = Path.GetTempFileName() + ".pdf";
+            // Converts into the empty file that GetTempFileName creates, so the finally removes it.
+            var tempFile = Path.GetTempFileName();
             try
             {
                 ConvertToPdf(wordFilePath, tempFile);
