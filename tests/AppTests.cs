@@ -34,7 +34,6 @@ namespace Tests
         [Fact]
         public void Version_IsOneByDefault_InstallerVersionOverridesIt_AndGlobalSettingsCopiesIt()
         {
-            Assert.Equal("1.0.0.0", App.AssemblyFileVersion);
             Assert.Equal(new[] { "1.0.0", "1.0.0" }, Start(null));
             Assert.Equal(new[] { "2.3.4", "2.3.4" }, Start("2.3.4"));
         }

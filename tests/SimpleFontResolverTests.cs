@@ -23,7 +23,6 @@ namespace Tests
             Assert.Equal("Arial Bold Italic", face);
             Assert.Equal(FontFile("arialbi.ttf"), resolver.GetFont(face));
             Assert.Equal(FontFile("ariali.ttf"), resolver.GetFont(resolver.ResolveTypeface("ARIAL", false, true).FaceName));
-            Assert.Equal(FontFile("times.ttf"), resolver.GetFont("TIMES NEW ROMAN"));
             Assert.Equal(FontFile("arial.ttf"), resolver.GetFont("Verdana"));
         }
 

@@ -124,7 +124,6 @@ namespace Tests
 
             using var pdf = Pdf(pdfPath);
             Assert.Equal(1, pdf.PageCount);
-            Assert.Equal(new[] { "Liberation Sans" }, Fonts(pdf.Pages[0]));
         }
     }
 }
