@@ -88,10 +88,12 @@ namespace HelloWorldLibrary
                             XFont currentFont = normalFont;
                             var runProps = run.RunProperties;
 
-                            // Any Bold or Italic element counts as set, regardless of its value
-                            // attribute.
-                            bool isBold = runProps?.Bold != null || runProps?.BoldComplexScript != null;
-                            bool isItalic = runProps?.Italic != null || runProps?.ItalicComplexScript != null;
+                            // A Bold or Italic element counts as set unless its value attribute is
+                            // false, as a run uses to turn off a style's bold or italic.
+                            bool isBold = (runProps?.Bold != null && runProps.Bold.Val?.Value != false) ||
+                                (runProps?.BoldComplexScript != null && runProps.BoldComplexScript.Val?.Value != false);
+                            bool isItalic = (runProps?.Italic != null && runProps.Italic.Val?.Value != false) ||
+                                (runProps?.ItalicComplexScript != null && runProps.ItalicComplexScript.Val?.Value != false);
                             // A heading paragraph uses the 16-point bold font for every run,
                             // overriding run bold or italic.
                             bool isHeading = IsHeading(paragraph);
