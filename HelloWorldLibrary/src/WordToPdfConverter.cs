@@ -63,7 +63,7 @@ namespace HelloWorldLibrary
                     {
                         // Starts a new page when the baseline is within the bottom margin plus 20
                         // points. Only whole paragraphs move; a long line is not wrapped or split.
-                        if ((XUnit)yPosition > page.Height - (XUnit)DefaultMargin - (XUnit)20)
+                        if (yPosition > page.Height - DefaultMargin - 20)
                         {
                             page = document.AddPage();
                             gfx = XGraphics.FromPdfPage(page);
@@ -205,7 +205,7 @@ namespace HelloWorldLibrary
 
             double cellPadding = 5;
             // Usable width is the page width less both 50-point margins.
-            double maxWidth = (double)(page.Width - (XUnit)(2 * DefaultMargin));
+            double maxWidth = page.Width - 2 * DefaultMargin;
 
             foreach (var row in rows)
             {
@@ -220,7 +220,7 @@ namespace HelloWorldLibrary
 
                 // Each row needs at least 50 points above the bottom margin; otherwise it moves to
                 // a new page.
-                if ((XUnit)yPosition > page.Height - (XUnit)DefaultMargin - (XUnit)50)
+                if (yPosition > page.Height - DefaultMargin - 50)
                 {
                     page = pdfDocument.AddPage();
                     gfx = XGraphics.FromPdfPage(page);
