@@ -54,22 +54,22 @@ namespace HelloWorldLibrary
         /// </summary>
         public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic)
         {
-            var fontFamily = familyName;
+            var faceName = familyName;
 
             if (isBold && isItalic)
             {
-                fontFamily = $"{familyName} Bold Italic";
+                faceName = $"{familyName} Bold Italic";
             }
             else if (isBold)
             {
-                fontFamily = $"{familyName} Bold";
+                faceName = $"{familyName} Bold";
             }
             else if (isItalic)
             {
-                fontFamily = $"{familyName} Italic";
+                faceName = $"{familyName} Italic";
             }
 
-            return new FontResolverInfo(fontFamily);
+            return new FontResolverInfo(faceName);
         }
     }
 }
